@@ -164,6 +164,7 @@ namespace Prog3
             RegisterDeviceNotification(Handle, myNotificationFilter, DEVICE_NOTIFY_WINDOW_HANDLE);
 
             UsbComm = new usbGenericHidCommunication(1155, 41255);
+            UsbComm.usbEvent += new EventHandler(UsbComm_usbEvent);
         }
 
         [ComRegisterFunctionAttribute()]
@@ -717,10 +718,8 @@ namespace Prog3
                                   )
                             )
                             {
-                                // The device path begins right after the 4-byte cbSize. The
-                                // pointer arithmetic goes through ToInt32, which holds only in a
-                                // 32-bit process.
-                                IntPtr pDevicePathName = new IntPtr(pDevIntfDetailData.ToInt32() + 4);
+                                // The device path begins right after the 4-byte cbSize.
+                                IntPtr pDevicePathName = new IntPtr(pDevIntfDetailData.ToInt64() + 4);
                                 DevicePath = Marshal.PtrToStringUni(pDevicePathName);
                                 SetupDiDestroyDeviceInfoList(hwndDevInfo);
                                 Marshal.FreeHGlobal(pDevIntfDetailData);
@@ -1677,7 +1676,7 @@ namespace Prog3
                 Marshal.StructureToPtr(HIDOverlapped, pHIDOverlapped, false);
 
                 pBuffer = Marshal.AllocHGlobal((int)nNumberOfBytesToWrite);
-                Marshal.Copy(pBuffer, OUTBuffer, 0, (int)lpNumberOfBytesWritten);
+                Marshal.Copy(OUTBuffer, 0, pBuffer, (int)nNumberOfBytesToWrite);
 
                 // Write to the device.
                 if (WriteFile(hFile, OUTBuffer, nNumberOfBytesToWrite, ref lpNumberOfBytesWritten, pHIDOverlapped))
