@@ -101,7 +101,6 @@ static void answer(const unsigned char *report)
     memset(reply, 0, sizeof reply);
     if (dev == 0 && msg == 2 && cmd >= 1 && cmd <= 5)
     {
-        unsigned value = cmd == 1 ? prog_serial : cmd == 3 ? prog_fw : prog_hw;
         if (cmd == 2)
         {
             len = (int)strlen(prog_name);
@@ -114,6 +113,7 @@ static void answer(const unsigned char *report)
         }
         else
         {
+            unsigned value = cmd == 1 ? prog_serial : cmd == 3 ? prog_fw : prog_hw;
             out[0] = value >> 8;
             out[1] = value & 0xFF;
             len = 2;
