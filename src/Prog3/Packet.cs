@@ -188,7 +188,7 @@ namespace Prog3
             DeviceType = (DevType)SourceBuffer[0 + offset];
 
             
-            Payload = new byte[SourceBuffer[(int)Pos.PAYLOAD_LEN + offset]];
+            Payload = new byte[Math.Min(SourceBuffer[(int)Pos.PAYLOAD_LEN + offset], PAYLOAD_LENGTH)];
 
             for (short i = 0;i< this.Payload.Length;++i)
             {

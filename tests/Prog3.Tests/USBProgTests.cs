@@ -163,6 +163,7 @@ namespace Prog3.Tests
         {
             Link();
 
+            Assert.Equal("Prog3 USB", prog.GetStringFromProg(InfoCmdEnum.GET_NAME));
             Assert.Equal("0042", prog.GetStringFromProg(InfoCmdEnum.GET_SN));
             Assert.Equal((byte)InfoCmdEnum.GET_FW_VER, prog.SendDataToProg(InfoCmdEnum.GET_FW_VER, new byte[] { 0x10, 0x20 }));
         }
