@@ -278,6 +278,12 @@ void *CreateEvent(void *security, int manual_reset, int initial_state, const cha
     return handle_block;
 }
 
+int CloseHandle(void *handle)
+{
+    errno = 0;
+    return 1;
+}
+
 int WriteFile(void *file, const unsigned char *buffer, uint32_t size, uint32_t *written, void *overlapped)
 {
     unsigned char report[REPORT];

@@ -145,12 +145,11 @@ namespace Prog3
 
         public void ResetPacket()
         {
-            this.Buffer.Initialize();
+            Array.Clear(m_Buffer, 0, m_Buffer.Length);
             Command = 0x00;
             DeviceType = DevType.Prog;
             MessageType = 0;
-            if (Payload != null)
-                Payload.Initialize();
+            Payload = null;
         }
         public void CopyToBuffer(ConnectionType LinkType,ref byte[] TargetBuffer)
         {

@@ -66,7 +66,7 @@ namespace Prog3
         {
             get
             {
-                m_BinCode |= this.Sequence | (this.Contract <<16) ;
+                m_BinCode = (m_BinCode & 0xA0000000) | this.Sequence | (this.Contract << 16);
                 if (TxLim)
                     m_BinCode |= 0x40000000;
                 if (Bicanale)
@@ -123,7 +123,7 @@ namespace Prog3
         {
             get
             {
-                m_Tasto = (byte)((m_Substitutive << 6) + (m_Pagina << 4));
+                m_Tasto = (byte)((m_Tasto & 0x0F) + (m_Substitutive << 6) + (m_Pagina << 4));
                 return m_Tasto;
             }
             set

@@ -543,6 +543,9 @@ namespace Prog3
             IntPtr lpOverlapped
         );
 
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool CloseHandle(IntPtr hObject);
+
         internal struct _COMMTIMEOUTS
         {
             internal uint ReadIntervalTimeout;
@@ -1128,10 +1131,10 @@ namespace Prog3
             packet.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
             GetDataFromUSBDevice();
 
-            // The array is INBuffer[1] bytes long and starts with INBuffer[1] itself: if
-            // INBuffer[1] is 4, it holds INBuffer[1] through INBuffer[4].
-            byte[] tmp = new byte[INBuffer[1]];
-            for (short i = 0; i < INBuffer[1]; i++)
+            // The array is INBuffer[1] bytes long, at most 64, and starts with INBuffer[1]
+            // itself: if INBuffer[1] is 4, it holds INBuffer[1] through INBuffer[4].
+            byte[] tmp = new byte[Math.Min(INBuffer[1], Packet.BUFFER_LENGTH)];
+            for (short i = 0; i < tmp.Length; i++)
                 tmp[i] = INBuffer[i + 1];
 
             return (tmp);
@@ -1221,8 +1224,9 @@ namespace Prog3
         {
             m_strMsg = strMsg;
             m_strCaption = strCaption;
-            // m_NumTries is not set here, so the count left by the previous wait applies. If it is
-            // already 0, the prompt appears on the first tick. Checks run 200 ms apart.
+            m_NumTries = iNumTries;
+            // After iNumTries checks 200 ms apart with the transmitter still there, the user is
+            // asked to go on or cancel.
             m_WaitFor = WaitType.Remove;
             WaitForTx.Interval = 200;
             WaitForTx.Start();
@@ -1594,7 +1598,7 @@ namespace Prog3
 
                 Marshal.StructureToPtr(HIDOverlapped, pHIDOverlapped, false);
 
-                pBuffer = Marshal.AllocHGlobal((int)nNumberOfBytesToRead);
+                pBuffer = Marshal.ReAllocHGlobal(pBuffer, (IntPtr)nNumberOfBytesToRead);
 
                 // Read from the device.
                 if (ReadFile(hFile, pBuffer, nNumberOfBytesToRead, ref lpNumberOfBytesRead, pHIDOverlapped))
@@ -1608,7 +1612,7 @@ namespace Prog3
                 else
                 {
                     // The read may take up to 10 s. On timeout the pending I/O is cancelled and no
-                    // data is copied.
+                    // data is copied; its buffers are released once the cancel has completed.
                     Result = usbGenericHidCommunication.WaitForSingleObject(hEventObject, 10000);
 
                     switch (Result)
@@ -1626,6 +1630,8 @@ namespace Prog3
 
                         case (int)usbGenericHidCommunication.WAIT_TIMEOUT:
                             usbGenericHidCommunication.CancelIo(hFile);
+                            usbGenericHidCommunication.GetOverlappedResult(hFile, pHIDOverlapped, ref numberOfBytesRead, true);
+                            Marshal.FreeHGlobal(pBuffer);
                             return false;
 
 
@@ -1642,6 +1648,11 @@ namespace Prog3
                     Marshal.FreeHGlobal(pBuffer);
                 }
                 return false;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(pHIDOverlapped);
+                CloseHandle(hEventObject);
             }
         }
 
@@ -1675,7 +1686,7 @@ namespace Prog3
                 // Copy the members of the HIDOverlapped structure to the allocated memory.
                 Marshal.StructureToPtr(HIDOverlapped, pHIDOverlapped, false);
 
-                pBuffer = Marshal.AllocHGlobal((int)nNumberOfBytesToWrite);
+                pBuffer = Marshal.ReAllocHGlobal(pBuffer, (IntPtr)nNumberOfBytesToWrite);
                 Marshal.Copy(OUTBuffer, 0, pBuffer, (int)nNumberOfBytesToWrite);
 
                 // Write to the device.
@@ -1686,7 +1697,8 @@ namespace Prog3
                 }
                 else
                 {
-                    // Writes get 3 s before the pending I/O is cancelled.
+                    // Writes get 3 s before the pending I/O is cancelled, and its buffers are
+                    // released once the cancel has completed.
                     Result = usbGenericHidCommunication.WaitForSingleObject(hEventObject, 3000);
 
                     switch (Result)
@@ -1700,6 +1712,8 @@ namespace Prog3
 
                         case (int)usbGenericHidCommunication.WAIT_TIMEOUT:
                             usbGenericHidCommunication.CancelIo(hFile);
+                            usbGenericHidCommunication.GetOverlappedResult(hFile, pHIDOverlapped, ref numberOfBytesWritten, true);
+                            Marshal.FreeHGlobal(pBuffer);
                             return false;
 
                         default:
@@ -1715,6 +1729,11 @@ namespace Prog3
                     Marshal.FreeHGlobal(pBuffer);
                 }
                 return false;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(pHIDOverlapped);
+                CloseHandle(hEventObject);
             }
         }
 

@@ -53,7 +53,7 @@ namespace Utility
 
         private void WriteLog(String msg,bool bFlgSeparator=false)
         {
-            FileStream myFile;
+            FileStream myFile = null;
             string strTemp = "";
             UTF8Encoding myUTF8 = new UTF8Encoding();
 
@@ -87,7 +87,11 @@ namespace Utility
                 }
                 myFile.Close();
             }
-            catch{}
+            catch
+            {
+                if (myFile != null)
+                    myFile.Close();
+            }
         }
 
         public void Reset()
@@ -131,17 +135,23 @@ namespace Utility
                 _path = (Path + File);
 
             FileStream myFile = new FileStream(_path, FileMode.Create, FileAccess.Write);
-          
-            myFile.Write(data, 0, data.Length);
-            myFile.Close();
+            try
+            {
+                myFile.Write(data, 0, data.Length);
+            }
+            finally
+            {
+                myFile.Close();
+            }
         }
 
         public void OutputBuffer(ref byte[] pBuffer, DataType dataType, Int16 Offset,Int64 lSize)
         {
             Int64 lCounter;
             string sFormat = "X08";
+            int iWidth = 1;
 
-            FileStream myFile;
+            FileStream myFile = null;
             string buffer = "";
             UTF8Encoding myUTF8 = new UTF8Encoding();
 
@@ -160,56 +170,60 @@ namespace Utility
                     {
                         case DataType.TYPE_CHAR:
                             sFormat = "X02";
-
+                            iWidth = 1;
                             break;
 
                         case DataType.TYPE_BYTE:
                             sFormat = "X02";
-
+                            iWidth = 1;
                             break;
 
                         case DataType.TYPE_SHORT:
                             sFormat = "X04";
-
+                            iWidth = 2;
                             break;
 
                         case DataType.TYPE_USHORT:
                             sFormat = "X04";
-
+                            iWidth = 2;
                             break;
 
                         case DataType.TYPE_INT:
                             sFormat = "X08";
-
+                            iWidth = 4;
                             break;
 
                         case DataType.TYPE_UINT:
                             sFormat = "X08";
-
+                            iWidth = 4;
                             break;
 
                         case DataType.TYPE_LONG:
                             sFormat = "X08";
-
+                            iWidth = 4;
                             break;
 
                         case DataType.TYPE_ULONG:
                             sFormat = "X08";
-
+                            iWidth = 4;
                             break;
 
                         case DataType.TYPE_FLOAT:
                             sFormat = "X08";
-
+                            iWidth = 4;
                             break;
 
                         case DataType.TYPE_DOUBLE:
-                            sFormat = "X08";
-
+                            sFormat = "X16";
+                            iWidth = 8;
                             break;
                     }
 
-                    buffer += pBuffer[lCounter].ToString(sFormat);
+                    // Each value is iWidth bytes of pBuffer, low byte first.
+                    UInt64 value = 0;
+                    for (int i = iWidth - 1; i >= 0; i--)
+                        value = (value << 8) | pBuffer[lCounter * iWidth + i];
+                    buffer += value.ToString(sFormat);
 
                     if ((lCounter + 1) % (Offset) == 0)
                     {
@@ -231,7 +245,8 @@ namespace Utility
             }
             catch
             {
-
+                if (myFile != null)
+                    myFile.Close();
             }
         }
     }

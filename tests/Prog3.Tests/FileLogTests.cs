@@ -69,6 +69,10 @@ namespace Prog3.Tests
             log.OutputBuffer(ref data, DataType.TYPE_BYTE, 2, data.Length);
 
             Assert.Equal("00000000 01AB\n00000002 7F10\n00000004 20", Text());
+
+            byte[] values = { 0x34, 0x12, 0x78, 0x56 };
+            log.OutputBuffer(ref values, DataType.TYPE_USHORT, 2, 2);
+            Assert.Equal("00000000 12345678", Text());
         }
 
         [Fact]

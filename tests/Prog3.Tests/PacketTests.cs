@@ -61,6 +61,11 @@ namespace Prog3.Tests
 
             Assert.Equal(4, packet.MsgLenght);
             Assert.Equal(new byte[] { 0, 2, 5, 0 }, packet.Buffer.Take(4));
+
+            Packet reset = TxSetCode();
+            reset.ResetPacket();
+            Assert.Equal(4, reset.MsgLenght);
+            Assert.Equal(new byte[64], reset.Buffer);
         }
     }
 }

@@ -36,6 +36,10 @@ namespace Prog3.Tests
             data.Bicanale = true;
 
             Assert.Equal(0x50120345u, data.BinCode);
+
+            data.TxLim = false;
+            data.Contract = 0x0AB;
+            Assert.Equal(0x10AB0345u, data.BinCode);
         }
 
         [Fact]
@@ -46,7 +50,7 @@ namespace Prog3.Tests
             data.Tasto = 0xB5;
             Assert.Equal(2, data.Substitutive);
             Assert.Equal(3, data.Pagina);
-            Assert.Equal(0xB0, data.Tasto);
+            Assert.Equal(0xB5, data.Tasto);
 
             data.Pagina = 7;
             data.Substitutive = 9;
