@@ -182,9 +182,9 @@ namespace Prog3
                 case ConnectionType.WhiFi:
                     break;
             }
-            Command = SourceBuffer[2 + offset];
-            MessageType = (MsgType)SourceBuffer[1 + offset];
-            DeviceType = (DevType)SourceBuffer[0 + offset];
+            Command = SourceBuffer[(int)Pos.CMD + offset];
+            MessageType = (MsgType)SourceBuffer[(int)Pos.MSG_TYPE + offset];
+            DeviceType = (DevType)SourceBuffer[(int)Pos.DEV_TYPE + offset];
 
             
             Payload = new byte[Math.Min(SourceBuffer[(int)Pos.PAYLOAD_LEN + offset], PAYLOAD_LENGTH)];

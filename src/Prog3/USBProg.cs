@@ -877,33 +877,33 @@ namespace Prog3
                 InitializeBuffer();
                 m_TxPacket.DeviceType = DevType.Prog;
                 m_TxPacket.MessageType = MsgType.Authentication;
-                m_TxPacket.Command = 1; //protocol init
+                m_TxPacket.Command = (byte)AuthCmdEnum.REQUEST_ACCESS; //protocol init
                 m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
                 if (GetDataFromUSBDevice() > 0)
                 {
-                    if (m_RxPacket.Command != 1) return;
+                    if (m_RxPacket.Command != (byte)AuthCmdEnum.REQUEST_ACCESS) return;
                 }
                 InitializeBuffer();
 
                 m_TxPacket.DeviceType = DevType.Prog;   // Invio Username
                 m_TxPacket.MessageType = MsgType.Authentication;
-                m_TxPacket.Command = 2;
+                m_TxPacket.Command = (byte)AuthCmdEnum.REQUEST_USER;
                 m_TxPacket.Payload = m_aut.GetUsernameBytes();
                 m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
                 if (GetDataFromUSBDevice() > 0)
                 {
-                    if (m_RxPacket.Command != 2) return;
+                    if (m_RxPacket.Command != (byte)AuthCmdEnum.REQUEST_USER) return;
                 }
                 InitializeBuffer();
 
                 m_TxPacket.DeviceType = DevType.Prog;   // Invio password
                 m_TxPacket.MessageType = MsgType.Authentication;
-                m_TxPacket.Command = 3;
+                m_TxPacket.Command = (byte)AuthCmdEnum.REQUEST_PSWD;
                 m_TxPacket.Payload = m_aut.GetPasswordBytes();
                 m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
                 if (GetDataFromUSBDevice() > 0)
                 {
-                    if (m_RxPacket.Command != 3) return;
+                    if (m_RxPacket.Command != (byte)AuthCmdEnum.REQUEST_PSWD) return;
                 }
                 InitializeBuffer();
 
@@ -913,7 +913,7 @@ namespace Prog3
                 m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
                 if (GetDataFromUSBDevice() > 0)
                 {
-                    if ((m_RxPacket.Command == 4) && (m_RxPacket.Payload[0] == 0x05)) AutenticatedState = true;
+                    if ((m_RxPacket.Command == 4) && (m_RxPacket.Payload[0] == (byte)AuthCmdEnum.AUTH_OK)) AutenticatedState = true;
                 }
             }
         }
@@ -929,11 +929,11 @@ namespace Prog3
                 InitializeBuffer();
                 m_TxPacket.DeviceType = DevType.Prog;
                 m_TxPacket.MessageType = MsgType.InfoRequest;
-                m_TxPacket.Command = 1;  // Get serial number
+                m_TxPacket.Command = (byte)InfoCmdEnum.GET_SN;
                 m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
                 if (GetDataFromUSBDevice() > 0)
                 {
-                    if (m_RxPacket.Command == 1)
+                    if (m_RxPacket.Command == (byte)InfoCmdEnum.GET_SN)
                     {
                         // The serial is big-endian in the first two payload bytes and padded to
                         // four digits: 0x00 0x2A is 42 and becomes "0042".
@@ -945,11 +945,11 @@ namespace Prog3
                 InitializeBuffer();
                 m_TxPacket.DeviceType = DevType.Prog;
                 m_TxPacket.MessageType = MsgType.InfoRequest;
-                m_TxPacket.Command = 2;      // Get device name
+                m_TxPacket.Command = (byte)InfoCmdEnum.GET_NAME;
                 m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
                 if (GetDataFromUSBDevice() > 0)
                 {
-                    if (m_RxPacket.Command == 2)
+                    if (m_RxPacket.Command == (byte)InfoCmdEnum.GET_NAME)
                     {
                         DevName = System.Text.Encoding.UTF8.GetString(m_RxPacket.Payload);
                     }
@@ -958,11 +958,11 @@ namespace Prog3
                 InitializeBuffer();
                 m_TxPacket.DeviceType = DevType.Prog;
                 m_TxPacket.MessageType = MsgType.InfoRequest;
-                m_TxPacket.Command = 5;        // Get operating frequency
+                m_TxPacket.Command = (byte)InfoCmdEnum.GET_FREQ;
                 m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
                 if (GetDataFromUSBDevice() > 0)
                 {
-                    if (m_RxPacket.Command == 5)
+                    if (m_RxPacket.Command == (byte)InfoCmdEnum.GET_FREQ)
                     {
                         // The first payload byte is cast straight to FrequencyEnum, so the
                         // device's numbering must match the enum's.
@@ -974,11 +974,11 @@ namespace Prog3
                 InitializeBuffer();
                 m_TxPacket.DeviceType = DevType.Prog;
                 m_TxPacket.MessageType = MsgType.InfoRequest;
-                m_TxPacket.Command = 3;        // Get firmware release
+                m_TxPacket.Command = (byte)InfoCmdEnum.GET_FW_VER;
                 m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
                 if (GetDataFromUSBDevice() > 0)
                 {
-                    if (m_RxPacket.Command == 3)
+                    if (m_RxPacket.Command == (byte)InfoCmdEnum.GET_FW_VER)
                     {
                         UInt32 tSC = ((UInt32)m_RxPacket.Payload[0] << 8) + m_RxPacket.Payload[1];
                         // The release is sent in hundredths: 0x00 0x96 is 150, shown as "1.50"
@@ -991,11 +991,11 @@ namespace Prog3
                 InitializeBuffer();
                 m_TxPacket.DeviceType = DevType.Prog;
                 m_TxPacket.MessageType = MsgType.InfoRequest;
-                m_TxPacket.Command = 4;        // Get hardware release
+                m_TxPacket.Command = (byte)InfoCmdEnum.GET_HW_VER;
                 m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
                 if (GetDataFromUSBDevice() > 0)
                 {
-                    if (m_RxPacket.Command == 4)
+                    if (m_RxPacket.Command == (byte)InfoCmdEnum.GET_HW_VER)
                     {
                         UInt32 tHW = ((UInt32)m_RxPacket.Payload[0] << 8) + m_RxPacket.Payload[1];
                         float t2 = (float)((float)tHW / 100.0);
@@ -1046,7 +1046,7 @@ namespace Prog3
                 InitializeBuffer();
                 m_TxPacket.DeviceType = DevType.Prog;
                 m_TxPacket.MessageType = MsgType.CmdSet;
-                m_TxPacket.Command = 1;        // Set Prog frequency
+                m_TxPacket.Command = (byte)SetCmdEnum.SET_FREQ;
 
                 // The enum is narrowed to a byte, and values over 255 throw OverflowException. It
                 // is sent as a two-byte little-endian Int16: the value in the first byte, 0 in the
@@ -1056,22 +1056,22 @@ namespace Prog3
                 m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
                 if (GetDataFromUSBDevice() > 0)
                 {
-                    if (m_RxPacket.Command == 1)
+                    if (m_RxPacket.Command == (byte)SetCmdEnum.SET_FREQ)
                     {
                         // The echoed first byte maps 1 to 433 and 2 to 868. Anything else leaves
                         // FREQ_ERR.
-                        if ((m_RxPacket.Payload[0] == 1)) ret = FrequencyEnum.FREQ_433;
-                        if ((m_RxPacket.Payload[0] == 2)) ret = FrequencyEnum.FREQ_868;
+                        if ((m_RxPacket.Payload[0] == (byte)FrequencyEnum.FREQ_433)) ret = FrequencyEnum.FREQ_433;
+                        if ((m_RxPacket.Payload[0] == (byte)FrequencyEnum.FREQ_868)) ret = FrequencyEnum.FREQ_868;
                         // After an accepted set, the frequency is read back. Only that read-back
                         // value is stored in Frequency.
                         InitializeBuffer();
                         m_TxPacket.DeviceType = DevType.Prog;
                         m_TxPacket.MessageType = MsgType.InfoRequest;
-                        m_TxPacket.Command = 5;        // Get operating frequency
+                        m_TxPacket.Command = (byte)InfoCmdEnum.GET_FREQ;
                         m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
                         if (GetDataFromUSBDevice() > 0)
                         {
-                            if (m_RxPacket.Command == 5)
+                            if (m_RxPacket.Command == (byte)InfoCmdEnum.GET_FREQ)
                             {
                                 Frequency = (FrequencyEnum)(m_RxPacket.Payload[0]); //fw R1.4--> pioggia invia solo 1 byte
                             }
@@ -1317,13 +1317,13 @@ namespace Prog3
             InitializeBuffer();
             m_TxPacket.DeviceType = DevType.Tx;
             m_TxPacket.MessageType = MsgType.CmdGet;
-            m_TxPacket.Command = 1;        // Get tx code
+            m_TxPacket.Command = (byte)TxCmdEnum.GET_TX_BINCODE;
             m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
             Utility.FileLog fileLog = new Utility.FileLog("Codifica.log");
             if (GetDataFromUSBDevice() > 0)
             {
                 fileLog.OutputLog("Prog dll Payload", BitConverter.ToString(m_RxPacket.Payload));
-                if (m_RxPacket.Command == 1)
+                if (m_RxPacket.Command == (byte)TxCmdEnum.GET_TX_BINCODE)
                 {
                     if (m_RxPacket.Payload[0] == 0x52)   //new BTX200
                     {
@@ -1403,7 +1403,7 @@ namespace Prog3
             InitializeBuffer();
             m_TxPacket.DeviceType = DevType.Tx;
             m_TxPacket.MessageType = MsgType.CmdSet;
-            m_TxPacket.Command = 2;        // Set tx code
+            m_TxPacket.Command = (byte)TxCmdEnum.SET_TX_BINCODE;
             // The payload is BinCode's bytes, low byte first, followed by Tasto: 0x12345678 with
             // key 3 goes out as 78 56 34 12 03. This is the reverse of the byte order GetTxCode
             // reads the code in. A 4-byte code plus the key fills the 5 bytes exactly, and
@@ -1420,7 +1420,7 @@ namespace Prog3
             m_TxPacket.CopyToBuffer(ConnectionType.USB, ref OUTBuffer);
             if (GetDataFromUSBDevice() > 0)
             {
-                if (m_RxPacket.Command == 2) ris = true;
+                if (m_RxPacket.Command == (byte)TxCmdEnum.SET_TX_BINCODE) ris = true;
             }
             return (ris);
         }
@@ -1557,9 +1557,9 @@ namespace Prog3
         {
             switch (ErrCode)
             {
-                case 0x01: MessageBox.Show("ERROR: Command unknown", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error); break;
-                case 0x02: MessageBox.Show("ERROR: user validation failed", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error); break;
-                case 0x03: MessageBox.Show("ERROR: password validation failed", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error); break;
+                case (byte)ErrEnum.ERR_CMD_UNKNOWED: MessageBox.Show("ERROR: Command unknown", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error); break;
+                case (byte)ErrEnum.ERR_AUTH_USER: MessageBox.Show("ERROR: user validation failed", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error); break;
+                case (byte)ErrEnum.ERR_AUTH_PASS: MessageBox.Show("ERROR: password validation failed", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error); break;
             }
         }
 
