@@ -294,25 +294,21 @@ namespace Prog3
 
         public string GetDevHwRel()
         {
-            string DevRelease = DevHwRel;
-            return (DevRelease);
+            return (DevHwRel);
         }
 
         public string GetDevFwRel()
         {
-            string DevRelease = DevFwRel;
-            return (DevRelease);
+            return (DevFwRel);
         }
 
         public string GetDevSerNum()
         {
-            string DevSerNum = this.DevSerNum;
             return (DevSerNum);
         }
 
         public string GetDevName()
         {
-            string DevName = this.DevName;
             return (DevName);
         }
 
@@ -611,7 +607,6 @@ namespace Prog3
                 uint RequiredSize = 0;
                 IntPtr ptrBuf = IntPtr.Zero;
                 bool Success = false;
-                uint ControlTimeOut;
                 uint myError;
 
                 // An empty ID selects the default hardware ID. The chosen ID is stored in
@@ -702,8 +697,7 @@ namespace Prog3
                                 IntPtr.Zero
                             );
 
-                            IntPtr pDevIntfDetailData = IntPtr.Zero;
-                            pDevIntfDetailData = Marshal.AllocHGlobal((int)RequiredSize);
+                            IntPtr pDevIntfDetailData = Marshal.AllocHGlobal((int)RequiredSize);
 
                             // SetupAPI checks cbSize against the fixed part of the native
                             // structure. In a 32-bit process that part is 6 bytes: a 4-byte DWORD
@@ -740,8 +734,7 @@ namespace Prog3
                         // bound of 0x989680 (10,000,000) only stops the loop if that never
                         // happens.
                         Index = Index + 1;
-                        ControlTimeOut = Index;
-                    } while (ControlTimeOut != 0x989680);
+                    } while (Index != 0x989680);
 
                     return (false);
                 }
@@ -983,7 +976,7 @@ namespace Prog3
                         UInt32 tSC = ((UInt32)m_RxPacket.Payload[0] << 8) + m_RxPacket.Payload[1];
                         // The release is sent in hundredths: 0x00 0x96 is 150, shown as "1.50"
                         // with the current culture's decimal separator.
-                        float t1 = (float)((float)tSC / 100.0);
+                        float t1 = (float)(tSC / 100.0);
                         DevFwRel = t1.ToString("F");
                     }
                 }
@@ -998,7 +991,7 @@ namespace Prog3
                     if (m_RxPacket.Command == (byte)InfoCmdEnum.GET_HW_VER)
                     {
                         UInt32 tHW = ((UInt32)m_RxPacket.Payload[0] << 8) + m_RxPacket.Payload[1];
-                        float t2 = (float)((float)tHW / 100.0);
+                        float t2 = (float)(tHW / 100.0);
                         DevHwRel = t2.ToString("F");
                     }
                 }
@@ -1361,8 +1354,7 @@ namespace Prog3
         public UInt64 GetTxBinCode()
         {
             UInt64 tmp = 0;
-            TxData t = new TxData();
-            t = GetTxCode();
+            TxData t = GetTxCode();
 
             Utility.FileLog fileLog = new Utility.FileLog("Codifica.log");
             fileLog.OutputLog("Prog dll GetTxBinCode", t.BinCode.ToString("X08"));
@@ -1376,7 +1368,7 @@ namespace Prog3
             {
                // Errors are folded into the top of the range: ErrorCode 0x03 gives 0xFFFF0003, and
                // the no-transmitter case gives 0xFFFF00FF. Any nonzero ErrorCode takes this path.
-               tmp = (uint)(0xFFFF0000 + t.ErrorCode);
+               tmp = 0xFFFF0000 + t.ErrorCode;
             }
             else
             {
@@ -1388,12 +1380,10 @@ namespace Prog3
         [ComVisible(true)]
         public bool SetTxCode(uint BinCode, byte Tasto)
         {
-            bool ris = false;
             TxData data = new TxData();
             data.BinCode = BinCode;
             data.Tasto = Tasto;
-            ris = SetTxCode(ref data);
-            return (ris);
+            return (SetTxCode(ref data));
         }
 
         [ComVisible(false)]
@@ -1428,41 +1418,31 @@ namespace Prog3
         [ComVisible(true)]
         public byte GetTxLim(uint code)
         {
-            byte result = 0;
-            result = (byte)((code & 0x40000000) >> 24);
-            return (result);
+            return ((byte)((code & 0x40000000) >> 24));
         }
 
         [ComVisible(true)]
         public byte GetQBChn(uint code)
         {
-            byte result = 0;
-            result = (byte)((code & 0x10000000) >> 24);
-            return (result);
+            return ((byte)((code & 0x10000000) >> 24));
         }
 
         [ComVisible(true)]
         public byte GetPass(uint code)
         {
-            byte result = 0;
-            result = (byte)((code & 0xA0000000) >> 24);
-            return (result);
+            return ((byte)((code & 0xA0000000) >> 24));
         }
 
         [ComVisible(true)]
         public byte GetTxPage(byte tasto)
         {
-            byte result = 0;
-            result = (byte)((((tasto & 0x30) >> 4) & 0x03));
-            return (result);
+            return ((byte)(((tasto & 0x30) >> 4) & 0x03));
         }
 
         [ComVisible(true)]
         public byte GetTxSost(byte tasto)
         {
-            byte result = 0;
-            result = (byte)(((tasto & 0x000000C0) >> 6));
-            return (result);
+            return ((byte)((tasto & 0x000000C0) >> 6));
         }
 
         public bool Connect()
@@ -1476,32 +1456,22 @@ namespace Prog3
             EventHandler myEvent = null;
             if (AttachedState == true)
             {
-                StatusLed.Image = (Image)Resource.usbon;
+                StatusLed.Image = Resource.usbon;
                 myEvent = Connected;
 
                 AutenticatedState = true;
-                if (AutenticatedState) StatusLed.Image = (Image)Resource.usbon_ok;
+                if (AutenticatedState) StatusLed.Image = Resource.usbon_ok;
             }
             // As in UpdateData, a broken attach overrides the connected branch and raises
             // Disconnected. This refresh never queries the device for its details.
             if (AttachedState == false || AttachedButBroken == true)
             {
-                StatusLed.Image = (Image)Resource.usboff;
+                StatusLed.Image = Resource.usboff;
                 ResetInfo();
                 myEvent = Disconnected;
             }
             if (myEvent != null)
             myEvent(this, EventArgs.Empty);
-
-            StringBuilder strInfoDev = new StringBuilder();
-            strInfoDev.Append("\nDevice name: ");
-            strInfoDev.Append(DevName);
-            strInfoDev.Append("\nDevice Serial number: ");
-            strInfoDev.Append(DevSerNum);
-            strInfoDev.Append("\nDevice Firmware Release: ");
-            strInfoDev.Append(DevFwRel);
-            strInfoDev.Append("\nDevice Hardware Release: ");
-            strInfoDev.Append(DevHwRel);
 
             ProgInfo.SetToolTip(StatusLed, this.DevInfo);
         }
@@ -1510,20 +1480,20 @@ namespace Prog3
             EventHandler myEvent = null;
             if (AttachedState == true)
             {
-                StatusLed.Image = (Image)Resource.usbon;
+                StatusLed.Image = Resource.usbon;
                 myEvent = Connected;
 
                 // GetInfo only talks to the device when AutenticatedState is true, so it is set
                 // before the call.
                 AutenticatedState = true;
-                if (AutenticatedState) StatusLed.Image = (Image)Resource.usbon_ok;
+                if (AutenticatedState) StatusLed.Image = Resource.usbon_ok;
                 GetInfo();
             }
             // When attached and broken are both true, this block runs after the one above.
             // Disconnected then replaces Connected, the LED goes off and the info is cleared.
             if (AttachedState == false || AttachedButBroken == true)
             {
-                StatusLed.Image = (Image)Resource.usboff;
+                StatusLed.Image = Resource.usboff;
                 ResetInfo();
                 myEvent = Disconnected;
             }
@@ -1854,7 +1824,7 @@ namespace Prog3
             this.StatusLed.BackColor = System.Drawing.Color.Transparent;
             this.StatusLed.ContextMenuStrip = this.contextMenuTool;
             this.StatusLed.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.StatusLed.Image = (System.Drawing.Image)Resource.usboff;
+            this.StatusLed.Image = Resource.usboff;
             this.StatusLed.Location = new System.Drawing.Point(0, 0);
             this.StatusLed.Margin = new System.Windows.Forms.Padding(4, 4, 4, 4);
             this.StatusLed.Name = "StatusLed";
