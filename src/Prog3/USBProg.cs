@@ -271,7 +271,7 @@ namespace Prog3
             }
         }
 
-        private void mhzToolStripMenuItem868_CheckedChanged(object sender, EventArgs e)
+        private void mHzToolStripMenuItem868_CheckedChanged(object sender, EventArgs e)
         {
             if (mHzToolStripMenuItem868.Checked == true)
             {
@@ -352,14 +352,14 @@ namespace Prog3
                 WriteHandleToUSBDevice = CreateFile(DevicePath, GENERIC_WRITE, FILE_SHARE_READ | FILE_SHARE_WRITE, IntPtr.Zero, OPEN_EXISTING, GENERIC_WRITE, IntPtr.Zero);
                 // Success is judged from the last-error code captured right after each CreateFile.
                 // Nothing may be called between a CreateFile and its GetLastWin32Error.
-                uint protectedHandleErrorCode = (uint)Marshal.GetLastWin32Error();
+                uint writeHandleErrorCode = (uint)Marshal.GetLastWin32Error();
                 ReadHandleFromUSBDevice = CreateFile(DevicePath, GENERIC_READ, FILE_SHARE_READ | FILE_SHARE_WRITE, IntPtr.Zero, OPEN_EXISTING, GENERIC_WRITE, IntPtr.Zero);
-                uint unprotectedHandleErrorCode = (uint)Marshal.GetLastWin32Error();
+                uint readHandleErrorCode = (uint)Marshal.GetLastWin32Error();
 
                 // Both handles are required. If only one opened, it is closed again and the state
                 // becomes attached-but-broken.
-                if (protectedHandleErrorCode == ERROR_SUCCESS &&
-                    unprotectedHandleErrorCode == ERROR_SUCCESS)
+                if (writeHandleErrorCode == ERROR_SUCCESS &&
+                    readHandleErrorCode == ERROR_SUCCESS)
                 {
                     // The device is attached to the PC
                     AttachedState = true;
@@ -374,12 +374,12 @@ namespace Prog3
                     AttachedState = false;
                     AttachedButBroken = true;
 
-                    if (protectedHandleErrorCode == ERROR_SUCCESS)
+                    if (writeHandleErrorCode == ERROR_SUCCESS)
                     {
                         WriteHandleToUSBDevice.Close();
                     }
 
-                    if (unprotectedHandleErrorCode == ERROR_SUCCESS)
+                    if (readHandleErrorCode == ERROR_SUCCESS)
                     {
                         ReadHandleFromUSBDevice.Close();
                     }
@@ -597,7 +597,7 @@ namespace Prog3
         {
             try
             {
-                IntPtr hwndDevInfo = IntPtr.Zero;
+                IntPtr hDevInfo = IntPtr.Zero;
                 SP_DEVICE_INTERFACE_DATA DevIntfData = new SP_DEVICE_INTERFACE_DATA();
                 SP_DEVICE_INTERFACE_DETAIL_DATA DevIntfDetailData = new SP_DEVICE_INTERFACE_DETAIL_DATA();
                 SP_DEVINFO_DATA DevData = new SP_DEVINFO_DATA();
@@ -622,20 +622,20 @@ namespace Prog3
 
                 // DIGCF_PRESENT limits the set to devices plugged in now, so an unplugged
                 // programmer is reported as absent.
-                hwndDevInfo = SetupDiGetClassDevs(
+                hDevInfo = SetupDiGetClassDevs(
                       ref InterfaceClassGuid,
                       IntPtr.Zero,
                       IntPtr.Zero,
                       DIGCF_PRESENT | DIGCF_DEVICEINTERFACE
                 );
 
-                if (hwndDevInfo != IntPtr.Zero)
+                if (hDevInfo != IntPtr.Zero)
                 {
                     do
                     {
                         DevIntfData.cbSize = (uint)Marshal.SizeOf(DevIntfData);
                         if (SetupDiEnumDeviceInterfaces(
-                                 hwndDevInfo,
+                                 hDevInfo,
                                  IntPtr.Zero,
                                  ref InterfaceClassGuid,
                                  Index,
@@ -646,28 +646,28 @@ namespace Prog3
                             myError = (uint)Marshal.GetLastWin32Error();
                             if (myError == ERROR_NO_MORE_ITEMS)
                             {
-                                SetupDiDestroyDeviceInfoList(hwndDevInfo);
+                                SetupDiDestroyDeviceInfoList(hDevInfo);
                                 return (false);
                             }
                         }
                         else
                         {
                             myError = (uint)Marshal.GetLastWin32Error();
-                            SetupDiDestroyDeviceInfoList(hwndDevInfo);
+                            SetupDiDestroyDeviceInfoList(hDevInfo);
                             return (false);
                         }
 
                         DevData.cbSize = (uint)Marshal.SizeOf(DevData);
                         /// ********************
-                        SetupDiEnumDeviceInfo(hwndDevInfo, Index, ref DevData);
+                        SetupDiEnumDeviceInfo(hDevInfo, Index, ref DevData);
 
                         // The first call only reports the size needed, in RequiredSize. The second
                         // call, given a buffer of that size, fills it.
-                        SetupDiGetDeviceRegistryProperty(hwndDevInfo, ref DevData, SPDRP_HARDWAREID, ref PropertyRegDataType, IntPtr.Zero, 0, ref RequiredSize);
+                        SetupDiGetDeviceRegistryProperty(hDevInfo, ref DevData, SPDRP_HARDWAREID, ref PropertyRegDataType, IntPtr.Zero, 0, ref RequiredSize);
                         ptrBuf = Marshal.AllocHGlobal((int)RequiredSize);
 
                         /// ********************
-                        SetupDiGetDeviceRegistryProperty(hwndDevInfo, ref DevData, SPDRP_HARDWAREID, ref PropertyRegDataType, ptrBuf, RequiredSize, ref Required);
+                        SetupDiGetDeviceRegistryProperty(hDevInfo, ref DevData, SPDRP_HARDWAREID, ref PropertyRegDataType, ptrBuf, RequiredSize, ref Required);
 
                         // The hardware ID property is a multi-string. PtrToStringUni stops at the
                         // first null, so only the first ID in the list is compared.
@@ -689,7 +689,7 @@ namespace Prog3
                             // This is the same two-call pattern: a size query first, then the call
                             // that fills the buffer.
                             SetupDiGetDeviceInterfaceDetail(
-                                hwndDevInfo,
+                                hDevInfo,
                                 ref DevIntfData,
                                 IntPtr.Zero,
                                 0,
@@ -706,7 +706,7 @@ namespace Prog3
                             Marshal.StructureToPtr(DevIntfDetailData, pDevIntfDetailData, false);
 
                             if (SetupDiGetDeviceInterfaceDetail(
-                                    hwndDevInfo,
+                                    hDevInfo,
                                     ref DevIntfData,
                                     pDevIntfDetailData,
                                     RequiredSize,
@@ -718,14 +718,14 @@ namespace Prog3
                                 // The device path begins right after the 4-byte cbSize.
                                 IntPtr pDevicePathName = new IntPtr(pDevIntfDetailData.ToInt64() + 4);
                                 DevicePath = Marshal.PtrToStringUni(pDevicePathName);
-                                SetupDiDestroyDeviceInfoList(hwndDevInfo);
+                                SetupDiDestroyDeviceInfoList(hDevInfo);
                                 Marshal.FreeHGlobal(pDevIntfDetailData);
                                 return (true);
                             }
                             else
                             {
                                 myError = (uint)Marshal.GetLastWin32Error();
-                                SetupDiDestroyDeviceInfoList(hwndDevInfo);
+                                SetupDiDestroyDeviceInfoList(hDevInfo);
                                 Marshal.FreeHGlobal(pDevIntfDetailData);
                                 return (false);
                             }
@@ -772,12 +772,12 @@ namespace Prog3
                             if (AttachedState == false || AttachedButBroken == true)
                             {
                                 WriteHandleToUSBDevice = CreateFile(DevicePath, GENERIC_WRITE, FILE_SHARE_READ | FILE_SHARE_WRITE, IntPtr.Zero, OPEN_EXISTING, GENERIC_WRITE, IntPtr.Zero);
-                                uint protectedHandleErrorCode = (uint)Marshal.GetLastWin32Error();
+                                uint writeHandleErrorCode = (uint)Marshal.GetLastWin32Error();
                                 ReadHandleFromUSBDevice = CreateFile(DevicePath, GENERIC_READ, FILE_SHARE_READ | FILE_SHARE_WRITE, IntPtr.Zero, OPEN_EXISTING, GENERIC_WRITE, IntPtr.Zero);
-                                uint unprotectedHandleErrorCode = (uint)Marshal.GetLastWin32Error();
+                                uint readHandleErrorCode = (uint)Marshal.GetLastWin32Error();
 
-                                if (protectedHandleErrorCode == ERROR_SUCCESS &&
-                                    unprotectedHandleErrorCode == ERROR_SUCCESS)
+                                if (writeHandleErrorCode == ERROR_SUCCESS &&
+                                    readHandleErrorCode == ERROR_SUCCESS)
                                 {
                                     // The device is attached to the PC
                                     AttachedState = true;
@@ -791,12 +791,12 @@ namespace Prog3
                                     AttachedState = false;
                                     AttachedButBroken = true;
 
-                                    if (protectedHandleErrorCode == ERROR_SUCCESS)
+                                    if (writeHandleErrorCode == ERROR_SUCCESS)
                                     {
                                         WriteHandleToUSBDevice.Close();
                                     }
 
-                                    if (unprotectedHandleErrorCode == ERROR_SUCCESS)
+                                    if (readHandleErrorCode == ERROR_SUCCESS)
                                     {
                                         ReadHandleFromUSBDevice.Close();
                                     }
@@ -1863,7 +1863,7 @@ namespace Prog3
             this.mHzToolStripMenuItem868.Name = "mHzToolStripMenuItem868";
             this.mHzToolStripMenuItem868.Size = new System.Drawing.Size(137, 24);
             this.mHzToolStripMenuItem868.Text = "868 Mhz";
-            this.mHzToolStripMenuItem868.CheckedChanged += new System.EventHandler(this.mhzToolStripMenuItem868_CheckedChanged);
+            this.mHzToolStripMenuItem868.CheckedChanged += new System.EventHandler(this.mHzToolStripMenuItem868_CheckedChanged);
             // 
             // ProgInfo
             // 

@@ -102,12 +102,12 @@ namespace Utility
 
         public void OutputBlank(Int16 num=1)
         {
-            string pipPip = "\r\n";
+            string blankLines = "\r\n";
 
             for (Int16 i = 1; i < num; i++)
-                pipPip += "\r\n";
+                blankLines += "\r\n";
             
-            WriteLog(pipPip, true);
+            WriteLog(blankLines, true);
         }
 
         public void OutputLog(string header)
@@ -122,9 +122,9 @@ namespace Utility
 
         public void OutputLog(string msg, byte[] data)
         {
-            string robTemp = BitConverter.ToString(data); 
-            robTemp = robTemp.Replace("-", "");       
-            WriteLog(msg + ": " + robTemp);
+            string hexData = BitConverter.ToString(data); 
+            hexData = hexData.Replace("-", "");       
+            WriteLog(msg + ": " + hexData);
         }
       
         public void OutputLog(byte[] data,string File = "")
