@@ -1555,11 +1555,6 @@ namespace Prog3
                 HIDOverlapped.OffsetHigh = 0;
                 HIDOverlapped.EventHandle = hEventObject;
 
-                // Allocate memory for the unmanaged input report buffer.
-                // The buffer must persist until the read operation completes.
-
-                pBuffer = Marshal.AllocHGlobal(INBuffer.Length);
-
                 // Allocate memory for the HIDOverlapped structure.
 
                 pHIDOverlapped = Marshal.AllocHGlobal(Marshal.SizeOf(HIDOverlapped));
@@ -1568,7 +1563,10 @@ namespace Prog3
 
                 Marshal.StructureToPtr(HIDOverlapped, pHIDOverlapped, false);
 
-                pBuffer = Marshal.ReAllocHGlobal(pBuffer, (IntPtr)nNumberOfBytesToRead);
+                // Allocate memory for the unmanaged input report buffer.
+                // The buffer must persist until the read operation completes.
+
+                pBuffer = Marshal.AllocHGlobal((int)nNumberOfBytesToRead);
 
                 // Read from the device.
                 if (ReadFile(hFile, pBuffer, nNumberOfBytesToRead, ref lpNumberOfBytesRead, pHIDOverlapped))
@@ -1647,8 +1645,6 @@ namespace Prog3
                 HIDOverlapped.OffsetHigh = 0;
                 HIDOverlapped.EventHandle = hEventObject;
 
-                pBuffer = Marshal.AllocHGlobal(INBuffer.Length);
-
                 // Allocate memory for the HIDOverlapped structure.
 
                 pHIDOverlapped = Marshal.AllocHGlobal(Marshal.SizeOf(HIDOverlapped));
@@ -1656,7 +1652,7 @@ namespace Prog3
                 // Copy the members of the HIDOverlapped structure to the allocated memory.
                 Marshal.StructureToPtr(HIDOverlapped, pHIDOverlapped, false);
 
-                pBuffer = Marshal.ReAllocHGlobal(pBuffer, (IntPtr)nNumberOfBytesToWrite);
+                pBuffer = Marshal.AllocHGlobal((int)nNumberOfBytesToWrite);
                 Marshal.Copy(OUTBuffer, 0, pBuffer, (int)nNumberOfBytesToWrite);
 
                 // Write to the device.
